@@ -792,6 +792,7 @@ namespace SiteWatcher {
 				table.Columns.Add("dVersion");
 				table.Columns.Add("wVersion");
 				table.Columns.Add("urlMon");
+				table.Columns.Add("latestVerCheck");
 				this.systemSettingDataSet.Tables.Add(table);
 				
 				DataRow record0Row = this.systemSettingDataSet.Tables[0].NewRow();
@@ -801,6 +802,7 @@ namespace SiteWatcher {
 				record0Row["dVersion"]		= "0";
 				record0Row["wVersion"]		= "0";
 				record0Row["urlMon"]		= "0";
+				record0Row["latestVerCheck"]	= "0";
 				this.systemSettingDataSet.Tables[0].Rows.Add(record0Row);
 				this.systemSettingDataSet.WriteXml(this.systemSettingPath);;
 			}
@@ -962,6 +964,7 @@ namespace SiteWatcher {
 					return false;
 				ProtectedURLSet purlSet = new ProtectedURLSet();
 				this.getCustomProtectedDataBase().sen_word_url_list.Add(senWord,purlSet);
+				this.getCustomProtectedDataBase().writeToXMLFile();
 
 				return true;
 			}catch{

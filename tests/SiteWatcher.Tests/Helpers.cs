@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SiteWatcher.Tests
+{
+    /// <summary>Points %AppData% at a new temporary folder holding the data folder LocalDB writes into.</summary>
+    public abstract class TempAppData
+    {
+        protected readonly string AppData;
+        protected readonly string DataFolder;
+
+        protected TempAppData()
+        {
+            AppData = Path.Combine(Path.GetTempPath(), "sw-test-" + Guid.NewGuid().ToString("N"));
+            DataFolder = Path.Combine(AppData, "Reasonable AntiPhishing");
+            Directory.CreateDirectory(DataFolder);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
+        }
+    }
+
+    /// <summary>Serves fixed pages on a free loopback port and counts the requests for each path.</summary>
+    public sealed class TestPages : IDisposable
+    {
+        private readonly HttpListener listener = new HttpListener();
+        private readonly Dictionary<string, byte[]> pages = new Dictionary<string, byte[]>();
+        public readonly Dictionary<string, int> Hits = new Dictionary<string, int>();
+        public readonly string Root;
+
+        public TestPages()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Root = "http://localhost:" + port + "/";
+            listener.Prefixes.Add(Root);
+            listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        public string Add(string path, string html, Encoding encoding = null)
+        {
+            lock (pages) pages[path] = (encoding ?? Encoding.UTF8).GetBytes(html);
+            return Root + path;
+        }
+
+        private void Serve()
+        {
+            while (listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = listener.GetContext(); } catch { return; }
+                string path = context.Request.Url.AbsolutePath.TrimStart('/');
+                byte[] body;
+                lock (pages)
+                {
+                    Hits[path] = (Hits.TryGetValue(path, out int n) ? n : 0) + 1;
+                    pages.TryGetValue(path, out body);
+                }
+                context.Response.StatusCode = body == null ? 404 : 200;
+                body = body ?? new byte[0];
+                context.Response.ContentLength64 = body.Length;
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose() => listener.Close();
+    }
+}
