@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -74,5 +76,39 @@ namespace SiteWatcher.Tests
         }
 
         public void Dispose() => listener.Close();
+    }
+
+    /// <summary>Starts the stand-in server once, at the serverURL that App.config names.</summary>
+    public static class StandInServer
+    {
+        private static readonly Lazy<HttpListener> listener = new Lazy<HttpListener>(
+            () => global::SiteWatcher.Server.Program.Start(ConfigurationManager.AppSettings["serverURL"]));
+
+        public static void Ensure() => listener.Value.ToString();
+
+        public static string Log(string name) => File.Exists(name) ? File.ReadAllText(name) : "";
+    }
+
+    /// <summary>Records the Kernel's events; Next() waits for the end of the next check.</summary>
+    public sealed class KernelEvents
+    {
+        public readonly List<string> All = new List<string>();
+        private readonly BlockingCollection<string> results = new BlockingCollection<string>();
+
+        public KernelEvents(Kernel kernel)
+        {
+            kernel.onValidatingEvent += url => Add("validating " + url, false);
+            kernel.onValidatedSafeEvent += url => Add("safe " + url, true);
+            kernel.onShowSoftAlarmEvent += (protectedURL, url, distance) => Add("soft " + protectedURL + " " + url, true);
+            kernel.onShowStrictAlarmEvent += (protectedURL, url) => Add("strict " + protectedURL + " " + url, true);
+        }
+
+        private void Add(string text, bool isResult)
+        {
+            lock (All) All.Add(text);
+            if (isResult) results.Add(text);
+        }
+
+        public string Next() => results.TryTake(out string text, 30000) ? text : "no result";
     }
 }
