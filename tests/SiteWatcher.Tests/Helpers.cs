@@ -3,10 +3,12 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -110,5 +112,28 @@ namespace SiteWatcher.Tests
         }
 
         public string Next() => results.TryTake(out string text, 30000) ? text : "no result";
+    }
+
+    /// <summary>Works a dialog by its controls' names, as a user would.</summary>
+    public static class Dialog
+    {
+        public static T Find<T>(Control form, string name) where T : Control => (T)form.Controls.Find(name, true).Single();
+
+        public static void Click(Control form, string button) => Find<Button>(form, button).PerformClick();
+
+        public static T Opened<T>() where T : Form => Application.OpenForms.OfType<T>().Single();
+
+        /// <summary>Clicks the button, closing each MessageBox that the click shows.</summary>
+        public static void ClickAnswering(Control form, string button)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                    box.Close();
+            };
+            timer.Start();
+            try { Click(form, button); } finally { timer.Dispose(); }
+        }
     }
 }
