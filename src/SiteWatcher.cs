@@ -77,6 +77,22 @@ namespace SiteWatcher
         public SiteWatcher() : base()
         {
             InitializeComponent();
+            swKernel = new Kernel();
+            // The Kernel raises its events on its worker thread; the handlers run on the toolbar's.
+            swKernel.onShowStrictAlarmEvent += (protectURL, suspectedURL) => this.Invoke(new Kernel.onShowStrictAlarmEventHandler(this.swKernel_onShowStrictAlarmEvent), protectURL, suspectedURL);
+            swKernel.onShowSoftAlarmEvent += (protectedURL, suspectedURL, distance) => this.Invoke(new Kernel.onShowSoftAlarmEventHandler(this.swKernel_onShowSoftAlarmEvent), protectedURL, suspectedURL, distance);
+            swKernel.onValidatedSafeEvent += suspectedURL => this.Invoke(new OutDelegateForOneText(this.swKernel_onValidatedSafeEvent), suspectedURL);
+            swKernel.onValidatingEvent += suspectedURL => this.Invoke(new OutDelegateForOneText(this.swKernel_onValidatingEvent), suspectedURL);
+            swKernel.onValidatingPercentageEvent += percentage => this.Invoke(new Kernel.onValidatingPercentageEventHandler(this.swKernel_onValidatingPercentageEvent), percentage);
+        }
+
+        public override void SetSite(object pUnkSite)
+        {
+            base.SetSite(pUnkSite);
+            if (Explorer != null)
+            {
+                Explorer.DocumentComplete += (object pDisp, ref object URL) => swKernel.validateURL(URL.ToString());
+            }
         }
 
         [DllImport("user32.dll")]
@@ -288,6 +304,7 @@ namespace SiteWatcher
             this.searchTextBox.BorderStyle = BorderStyle.FixedSingle;
             this.searchTextBox.Name = "searchTextBox";
             this.searchTextBox.Overflow = ToolStripItemOverflow.Never;
+            this.searchTextBox.TextBox.MinimumSize = new Size(150, 0); // Mono lays a ToolStripTextBox out at its text's width
             this.searchTextBox.Size = new Size(150, 27);
             this.searchTextBox.KeyDown += new KeyEventHandler(this.searchTextBox_KeyDown);
             this.searchTextBox.KeyPress += new KeyPressEventHandler(this.textBoxSearch_KeyPress);

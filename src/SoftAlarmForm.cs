@@ -34,7 +34,7 @@ namespace SiteWatcher {
             this.warningLabel.Location = new System.Drawing.Point(12, 9);
             this.warningLabel.Name = "warningLabel";
             this.warningLabel.Size = new System.Drawing.Size(440, 36);
-            this.warningLabel.Text = "Warning: this page may be a phishing copy of a site you protect. Do not enter your password or account details.";
+            this.warningLabel.Text = "Warning: this page may be a phishing copy of a site you protect. Do not enter your password here.";
             this.suspectedURLTextBox.Location = new System.Drawing.Point(14, 50);
             this.suspectedURLTextBox.Name = "suspectedURLTextBox";
             this.suspectedURLTextBox.ReadOnly = true;

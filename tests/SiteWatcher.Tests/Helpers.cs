@@ -112,6 +112,14 @@ namespace SiteWatcher.Tests
         }
 
         public string Next() => results.TryTake(out string text, 30000) ? text : "no result";
+
+        /// <summary>Like Next, but keeps the calling UI thread pumping, for handlers that Invoke onto it.</summary>
+        public string NextPumping()
+        {
+            string text = null;
+            Dialog.PumpUntil(() => results.TryTake(out text));
+            return text ?? "no result";
+        }
     }
 
     /// <summary>Works a dialog by its controls' names, as a user would.</summary>
@@ -122,6 +130,13 @@ namespace SiteWatcher.Tests
         public static void Click(Control form, string button) => Find<Button>(form, button).PerformClick();
 
         public static T Opened<T>() where T : Form => Application.OpenForms.OfType<T>().Single();
+
+        /// <summary>Handles the UI thread's messages until done() holds, or 30 seconds have passed.</summary>
+        public static void PumpUntil(Func<bool> done)
+        {
+            for (DateTime end = DateTime.Now.AddSeconds(30); !done() && DateTime.Now < end; Thread.Sleep(20))
+                Application.DoEvents();
+        }
 
         /// <summary>Clicks the button, closing each MessageBox that the click shows.</summary>
         public static void ClickAnswering(Control form, string button)
