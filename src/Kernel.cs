@@ -17,6 +17,7 @@ namespace SiteWatcher {
 
 		private AMessageQueue urlQueue;
 		private string dataPath;
+		private string cachePath;
 		// Read once for the process: under Mono's test host, System.Web's HttpUtility (which the
 		// toolbar's search uses) leaves ConfigurationManager reading no appSettings after it.
 		private static readonly string serverURL = ConfigurationManager.AppSettings["serverURL"] ?? "http://antiphishing.example/";
@@ -39,6 +40,7 @@ namespace SiteWatcher {
 			// The installer's part: the folder that LocalDB's files live in.
 			this.dataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)+"\\Reasonable AntiPhishing";
 			Directory.CreateDirectory(this.dataPath);
+			this.cachePath = this.dataPath+"\\Cache";
 
 			this.localDB = new LocalDB();
 			this.localDB.LoadLicense();
@@ -155,7 +157,7 @@ namespace SiteWatcher {
 		///	The percentage of the protected page's words that also stand in the page.
 		/// </summary>
 		private int similarity(Hashtable pageWords, string protectedLink) {
-			Hashtable protectedWords = wordsOf(WebCrawlor.GetPlainTextFromURL(protectedLink, timeout, this.dataPath+"\\Cache", cacheTimeoutHour, null));
+			Hashtable protectedWords = wordsOf(WebCrawlor.GetPlainTextFromURL(protectedLink, timeout, this.cachePath, cacheTimeoutHour, null));
 			if(protectedWords.Count==0) {
 				return 0;
 			}
@@ -198,7 +200,7 @@ namespace SiteWatcher {
 
 			// The protected links of the senwords on the page, on other sites than the page's;
 			// both are compared without their protocol and "www.".
-			string text = WebCrawlor.GetPlainTextFromURL(url, timeout, this.dataPath+"\\Cache", cacheTimeoutHour, null).ToLower();
+			string text = WebCrawlor.GetPlainTextFromURL(url, timeout, this.cachePath, cacheTimeoutHour, null).ToLower();
 			string site = toUri(link).Authority;
 			ArrayList protectedLinks = new ArrayList();
 			foreach(string senWord in this.localDB.GetSensitiveWordList()) {
