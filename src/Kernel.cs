@@ -75,7 +75,7 @@ namespace SiteWatcher {
 		}
 
 		public bool isLinkProtectedAlready(string senWord, string url) {
-			return this.localDB.isLinkProtectedAlready(senWord, url);
+			return this.localDB.isLinkProtectedAlready(senWord, NativeCallUtilities.RemoveProtocol(url));
 		}
 
 		/// <summary>

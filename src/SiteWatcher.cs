@@ -84,6 +84,13 @@ namespace SiteWatcher
             swKernel.onValidatedSafeEvent += suspectedURL => this.Invoke(new OutDelegateForOneText(this.swKernel_onValidatedSafeEvent), suspectedURL);
             swKernel.onValidatingEvent += suspectedURL => this.Invoke(new OutDelegateForOneText(this.swKernel_onValidatingEvent), suspectedURL);
             swKernel.onValidatingPercentageEvent += percentage => this.Invoke(new Kernel.onValidatingPercentageEventHandler(this.swKernel_onValidatingPercentageEvent), percentage);
+            if (!swKernel.isEnabled())
+            {
+                disableToolStripMenuItem.Text = "Enable System";
+                this.toolStripDropDownButton1.Image = global::SiteWatcher.ImageResources.disable2;
+                this.toolStripDropDownButton1.BackColor = Color.Black;
+                this.toolStripDropDownButton1.ForeColor = Color.Gray;
+            }
         }
 
         public override void SetSite(object pUnkSite)

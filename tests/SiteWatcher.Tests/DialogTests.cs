@@ -42,6 +42,12 @@ namespace SiteWatcher.Tests
             Click(add, "addPURLButton");
 
             Assert.Equal("mybank.example/login", Find<ListView>(page, "linkListView").Items.Cast<ListViewItem>().Single().Text);
+            Click(page, "addLinkButton");
+            var again = Opened<AddProtectedLinkForm>();
+            Find<TextBox>(again, "newPURLTextBox").Text = "http://www.mybank.example/login/";
+            ClickAnswering(again, "addPURLButton");
+            Assert.False(again.IsDisposed);
+            Assert.Single(Find<ListView>(page, "linkListView").Items);
             var stored = new LocalDB();
             stored.initializeLocalDataBase(null, false);
             Assert.True(stored.isLinkProtectedAlready("bank", "mybank.example/login"));

@@ -73,6 +73,10 @@ namespace SiteWatcher.Tests
             PumpUntil(() => DateTime.Now > end);
             Assert.Empty(events.All);
             Assert.Equal(Color.Black, ButtonColor);
+
+            var restarted = Find<ToolStrip>(new global::SiteWatcher.SiteWatcher(), "toolStrip1").Items["toolStripDropDownButton1"];
+            Assert.Equal("Enable System", ((ToolStripDropDownItem)restarted).DropDownItems["disableToolStripMenuItem"].Text);
+            Assert.Equal(Color.Black, restarted.BackColor);
         }
 
         [Fact]
