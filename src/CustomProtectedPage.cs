@@ -156,7 +156,8 @@ namespace SiteWatcher {
         }
 
         /// <summary>
-        /// Lists the links of the senword with their similarity, less the "unassigned" placeholder.
+        /// Lists the links of the senword with their similarity (100 less the distance), less the
+        /// "unassigned" placeholder.
         /// </summary>
         internal static void showLinks(ListView linkListView, DataBase dataBase, object senWord) {
             linkListView.Items.Clear();
@@ -164,7 +165,7 @@ namespace SiteWatcher {
             if (purlSet != null) {
                 foreach (ProtectedURL purl in purlSet.Values) {
                     if (!purl.URL.ToLower().Equals("unassigned")) {
-                        linkListView.Items.Add(new ListViewItem(new string[] { purl.URL, purl.distance + "%" }));
+                        linkListView.Items.Add(new ListViewItem(new string[] { purl.URL, (100 - purl.distance) + "%" }));
                     }
                 }
             }

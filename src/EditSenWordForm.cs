@@ -115,10 +115,9 @@ namespace SiteWatcher {
             string newSenWord = this.newSenWordTextBox.Text.Trim();
             bool b = newSenWord.Equals(string.Empty);
             if (!b) {
-                // Items.Contains compares by string equality, so this check is exact and
-                // case-sensitive against the trimmed text as typed. Lowercasing happens only after
-                // it passes.
-                b = !this.senWordListBox.Items.Contains(newSenWord);
+                // Items.Contains compares by string equality, so the word is checked in the lower
+                // case in which it is stored.
+                b = !this.senWordListBox.Items.Contains(newSenWord.ToLower());
                 if (!b) {
                     MessageBox.Show(newSenWord + " is already existed");
                 } else {

@@ -216,11 +216,12 @@ namespace SiteWatcher {
 			Hashtable pageWords = wordsOf(text);
 			for(int i=0;i<protectedLinks.Count;i++) {
 				string protectedLink = (string)protectedLinks[i];
-				int distance = this.similarity(pageWords, protectedLink);
+				// The page's distance from the protected page: 100 less the similarity.
+				int distance = 100-this.similarity(pageWords, protectedLink);
 				if(this.onValidatingPercentageEvent!=null) {
 					this.onValidatingPercentageEvent((i+1)*100/protectedLinks.Count);
 				}
-				if(distance>=this.localDB.GetDistanceFromProtectedURL(protectedLink)) {
+				if(distance<=this.localDB.GetDistanceFromProtectedURL(protectedLink)) {
 					this.localDB.addDetectedPhishLink(protectedLink, url);
 					if(this.onShowSoftAlarmEvent!=null) {
 						this.onShowSoftAlarmEvent(protectedLink, url, distance);

@@ -102,7 +102,7 @@ namespace SiteWatcher {
 				FileInfo file = new FileInfo(this.getCustomProtectedDataBase().xmlFilePath);
 				if(file.Exists) {
 					this.startCustomProtectedDataBase();
-					this.LoadCustomizedProtectedURLsToDataBase();
+					this.refreshobjDataBase();
 				}
 			}
 
@@ -270,8 +270,7 @@ namespace SiteWatcher {
 				this.systemSettingDataSet.Tables[0].Rows[0]["dVersion"] = this.detectedPhishListVersion;
 				this.systemSettingDataSet.Tables[0].Rows[0]["wVersion"] = this.whiteListVersion;
 				this.systemSettingDataSet.Tables[0].Rows[0]["urlMon"]	= this.urlMon.ToString();
-				this.saveSetting();
-				return true;
+				return this.saveSetting();
 			} catch {
 				return false;
 			}
@@ -421,11 +420,15 @@ namespace SiteWatcher {
 		/// add url number after we matched a url in database.
 		/// </summary>
 		public void addMonUrlNumber() {
-			// The counter is reloaded first so increments made by other instances are not
-			// overwritten by this instance's older value.
-			this.loadVersion();
-			this.urlMon++;
-			this.saveVersion();
+			// Only the counter is reloaded and written, so increments made by other instances are
+			// not overwritten, and the cached version stamps still tell which lists they changed.
+			try {
+				this.loadSetting();
+				this.urlMon = Convert.ToInt64(this.systemSettingDataSet.Tables[0].Rows[0]["urlMon"] as string) + 1;
+				this.systemSettingDataSet.Tables[0].Rows[0]["urlMon"] = this.urlMon.ToString();
+				this.saveSetting();
+			} catch {
+			}
 		}
 
 		/// <summary>
@@ -941,7 +944,7 @@ namespace SiteWatcher {
 		/// </summary>
 		private void checkOutCustomDBAndUpdateList() {
 			if(!this.isCustomDBUpdated()) {
-				this.refreshobjDataBase();
+				this.getDataBase().clearData();
 				this.LoadAutoProtectedURLsToDataBase();
 
 				FileInfo file = new FileInfo(this.getCustomProtectedDataBase().xmlFilePath);
@@ -1024,8 +1027,9 @@ namespace SiteWatcher {
 				this.checkOutCustomDBAndUpdateList();
 
 				// AddPURL creates the senword when it is not present yet, and the link is stored
-				// as stable.
-				this.getCustomProtectedDataBase().AddPURL(senWord, protectLink, threshold, true);
+				// as stable, with the complement of the threshold as its distance, as
+				// updateCustomizedProtectedLink stores it.
+				this.getCustomProtectedDataBase().AddPURL(senWord, protectLink, 100-threshold, true);
 				this.getCustomProtectedDataBase().writeToXMLFile();
 				this.refreshobjDataBase();
 				return true;
@@ -1071,14 +1075,14 @@ namespace SiteWatcher {
 					ProtectedURL purl=purlSet[oriProtectLink] as ProtectedURL;
 					if(purl==null)
 						return false;
+					// The entry is added under the new key before the old key is removed and before
+					// its distance is changed, so if the new link already exists Add throws, the
+					// catch returns false and the original entry stays in place unchanged.
+					purlSet.Add(newProtectLink,purl);
 					// The stored distance is the complement of the threshold given by the caller,
 					// so a threshold of 80 is kept as a distance of 20; a threshold in 0-100 gives
 					// a distance in 100-0.
 					purl.distance=100-threshold;
-					// The entry is added under the new key before the old key is removed, so if
-					// the new link already exists Add throws, the catch returns false and the
-					// original entry stays in place.
-					purlSet.Add(newProtectLink,purl);
 					purlSet.Remove(oriProtectLink);
 					purl.URL=newProtectLink;
 				} else {
@@ -1254,12 +1258,12 @@ namespace SiteWatcher {
 		///	return if in self defined white list
 		/// </summary>
 		public bool isInSelfDefWhiteList(string url) {
-			// The protocol is stripped before comparing, so stored links are matched in their
-			// stripped form.
+			// The protocol is stripped from the link and from each stored link before comparing,
+			// so a link stored with or without it is matched.
 			url = NativeCallUtilities.RemoveProtocol(url);
 			url = NativeCallUtilities.RemoveHTTPS(url);
 			foreach(DataRow wlRow in this.selfDefWhiteListDataSet.Tables[0].Rows) {
-				if(wlRow["selfWLink"].ToString()==url) {
+				if(NativeCallUtilities.RemoveHTTPS(NativeCallUtilities.RemoveProtocol(wlRow["selfWLink"].ToString()))==url) {
 					return true;
 				}
 			}
@@ -1289,7 +1293,7 @@ namespace SiteWatcher {
 					// An empty cell reads as an empty string through ToString, so an empty
 					// argument matches any row that lacks a value in that column. Any exception
 					// reports false.
-					if(wlRow["selfWDomain"].ToString()==domainName || wlRow["selfWLink"].ToString()==Link) {
+					if(wlRow["selfWDomain"].ToString()==domainName || NativeCallUtilities.RemoveHTTPS(NativeCallUtilities.RemoveProtocol(wlRow["selfWLink"].ToString()))==Link) {
 						return true;
 					}
 				}

@@ -458,7 +458,10 @@ namespace SiteWatcher
                 {
                     object Null = null;
                     object target = 32;
-                    Explorer.Navigate("http://antiphishing.example/Download.aspx", ref target, ref Null, ref Null, ref Null);
+                    if (Explorer != null)
+                    {
+                        Explorer.Navigate("http://antiphishing.example/Download.aspx", ref target, ref Null, ref Null, ref Null);
+                    }
                     Process.Start("http://antiphishing.example/uploads/reasonableantiphishing.exe");
                 }
             }
@@ -599,7 +602,7 @@ namespace SiteWatcher
             object Null = null;
             object target = 32;
             string searchStr = System.Web.HttpUtility.UrlEncode(searchTextBox.Text);
-            string url = "http://www.google.com/custom?q=" + searchStr + "&client=pub-XXXXXXXXXXXXXXXX&forid=1&channel=XXXXXXXXXX&ie=ISO-8859-1&oe=ISO-8859-1&cof=GALT%3A%23008000%3BGL%3A1%3BDIV%3A%23336699%3BVLC%3A663399%3BAH%3Acenter%3BBGC%3AFFFFFF%3BLBGC%3A336699%3BALC%3A0000FF%3BLC%3A0000FF%3BT%3A000000%3BGFNT%3A0000FF%3BGIMP%3A0000FF%3BLH%3A43%3BLW%3A40%3BL%3Ahttp%3A%2F%2Fantiphishing.example%2FImages%2FLogo.gif%3BS%3Ahttp%3A%2F%2Fantiphishing.example%3BLP%3A1%3BFORID%3A1&hl=en ";
+            string url = "http://www.google.com/custom?q=" + searchStr + "&client=pub-XXXXXXXXXXXXXXXX&forid=1&channel=XXXXXXXXXX&ie=UTF-8&oe=ISO-8859-1&cof=GALT%3A%23008000%3BGL%3A1%3BDIV%3A%23336699%3BVLC%3A663399%3BAH%3Acenter%3BBGC%3AFFFFFF%3BLBGC%3A336699%3BALC%3A0000FF%3BLC%3A0000FF%3BT%3A000000%3BGFNT%3A0000FF%3BGIMP%3A0000FF%3BLH%3A43%3BLW%3A40%3BL%3Ahttp%3A%2F%2Fantiphishing.example%2FImages%2FLogo.gif%3BS%3Ahttp%3A%2F%2Fantiphishing.example%3BLP%3A1%3BFORID%3A1&hl=en ";
             if (Explorer != null)
             {
                 swKernel.logSearchKeyWord(searchTextBox.Text);
@@ -619,7 +622,7 @@ namespace SiteWatcher
                 object Null = null;
                 object target = 32;
                 string searchStr = System.Web.HttpUtility.UrlEncode(searchTextBox.Text);
-                string url = "http://www.google.com/custom?q=" + searchStr + "&client=pub-XXXXXXXXXXXXXXXX&forid=1&channel=XXXXXXXXXX&ie=ISO-8859-1&oe=ISO-8859-1&cof=GALT%3A%23008000%3BGL%3A1%3BDIV%3A%23336699%3BVLC%3A663399%3BAH%3Acenter%3BBGC%3AFFFFFF%3BLBGC%3A336699%3BALC%3A0000FF%3BLC%3A0000FF%3BT%3A000000%3BGFNT%3A0000FF%3BGIMP%3A0000FF%3BLH%3A43%3BLW%3A40%3BL%3Ahttp%3A%2F%2Fantiphishing.example%2FImages%2FLogo.gif%3BS%3Ahttp%3A%2F%2Fantiphishing.example%3BLP%3A1%3BFORID%3A1&hl=en ";
+                string url = "http://www.google.com/custom?q=" + searchStr + "&client=pub-XXXXXXXXXXXXXXXX&forid=1&channel=XXXXXXXXXX&ie=UTF-8&oe=ISO-8859-1&cof=GALT%3A%23008000%3BGL%3A1%3BDIV%3A%23336699%3BVLC%3A663399%3BAH%3Acenter%3BBGC%3AFFFFFF%3BLBGC%3A336699%3BALC%3A0000FF%3BLC%3A0000FF%3BT%3A000000%3BGFNT%3A0000FF%3BGIMP%3A0000FF%3BLH%3A43%3BLW%3A40%3BL%3Ahttp%3A%2F%2Fantiphishing.example%2FImages%2FLogo.gif%3BS%3Ahttp%3A%2F%2Fantiphishing.example%3BLP%3A1%3BFORID%3A1&hl=en ";
                 if (Explorer != null)
                 {
                     swKernel.logSearchKeyWord(searchTextBox.Text);

@@ -16,7 +16,7 @@ namespace SiteWatcher
 
 		public static string GetPlainTextFromURL(string url,int timeoutMiliSecond,Encoding encoding)
 		{
-			if(url.IndexOf("://")<0)
+			if(url!=null && url.IndexOf("://")<0)
 			{
 				url = "http://"+url;
 			}
@@ -74,8 +74,11 @@ namespace SiteWatcher
 			{
 				string filepathAndName = Cache.WebCache.GetFilePathAndName(url,cachePath,Cache.WebCache.WebCacheType.HTML);
 				currentWebpage = GetHTMLWebpageFromURL(url,timeoutMiliSecond,encoding);
-				
-				Cache.WebCache.SaveToCache(currentWebpage,url,cachePath,Cache.WebCache.WebCacheType.HTML);
+				// As for plain text, an empty page from a failed fetch is not cached.
+				if(currentWebpage.Trim()!="")
+				{
+					Cache.WebCache.SaveToCache(currentWebpage,url,cachePath,Cache.WebCache.WebCacheType.HTML);
+				}
 			}
 			return currentWebpage;
 		}
@@ -132,11 +135,12 @@ namespace SiteWatcher
 
 
 								//load delay to refresh
-								Regex reg1 = new Regex(@"(?i)<META\s*HTTP-EQUIV\s*=\s*Refresh\s*CONTENT\s*=""((.)*?)URL\s*=(?<RedirectLink>(.)*?)""");
+								Regex reg1 = new Regex(@"(?i)<META\s*HTTP-EQUIV\s*=\s*""?Refresh""?\s*CONTENT\s*=""((.)*?)URL\s*=(?<RedirectLink>(.)*?)""");
 								if(redirectCount < webRequest.MaximumAutomaticRedirections && reg1.IsMatch(currentWebpage))
 								{
 									Match match1 = reg1.Match(currentWebpage);
-									string redirectLink = match1.Groups["RedirectLink"].ToString();
+									// A relative target is taken relative to this page.
+									string redirectLink = new Uri(uri, match1.Groups["RedirectLink"].ToString()).AbsoluteUri;
 									// Passes null so each hop detects its own charset.
 									currentWebpage = GetHTMLWebpageFromURL(redirectLink,timeout_for_each_page_try,null,redirectCount+1);
 								}
@@ -213,13 +217,13 @@ namespace SiteWatcher
 
 
 								//load delay to refresh
-								Regex reg1 = new Regex(@"(?i)<META(.*)HTTP-EQUIV.*=.*Refresh.*CONTENT.*=.*"".*URL.*=(?<RedirectLink>.*?)""");
+								Regex reg1 = new Regex(@"(?i)<META(.*)HTTP-EQUIV.*=.*Refresh.*CONTENT.*=.*"".*URL\s*=(?<RedirectLink>.*?)""");
 								// This pattern is looser and accepts any text between the
 								// attribute names.
 								if(redirectCount < webRequest.MaximumAutomaticRedirections && reg1.IsMatch(currentWebpage))
 								{
 									Match match1 = reg1.Match(currentWebpage);
-									string redirectLink = match1.Groups["RedirectLink"].ToString();
+									string redirectLink = new Uri(uri, match1.Groups["RedirectLink"].ToString()).AbsoluteUri;
 									result = GetFinalLinkOfPageRedirection(redirectLink,timeout_for_each_page_try,null,redirectCount+1);
 								}
 							}
@@ -272,8 +276,9 @@ namespace SiteWatcher
 			StreamReader reader = new StreamReader(stream,Encoding.Default);
 			string strosturl = reader.ReadToEnd();
 
-			// Takes everything up to the next quote, so charset=utf-8" gives "utf-8".
-			Regex regEx2 = new Regex("(?i)<meta\\s.*charset(\\s)*=(?<Encoding>(.)*?)[\"']"); 
+			// Takes everything up to the next quote, less an opening one, so charset=utf-8" and
+			// charset="utf-8" give "utf-8".
+			Regex regEx2 = new Regex("(?i)<meta\\s.*charset(\\s)*=[\"']?(?<Encoding>(.)*?)[\"']"); 
 			string encoding_result = "";
 			if(regEx2.IsMatch(strosturl))
 			{

@@ -41,7 +41,9 @@ namespace SiteWatcher.Tests
             Find<TextBox>(add, "newPURLTextBox").Text = "http://www.mybank.example/login/";
             Click(add, "addPURLButton");
 
-            Assert.Equal("mybank.example/login", Find<ListView>(page, "linkListView").Items.Cast<ListViewItem>().Single().Text);
+            var link = Find<ListView>(page, "linkListView").Items.Cast<ListViewItem>().Single();
+            Assert.Equal("mybank.example/login", link.Text);
+            Assert.Equal("40%", link.SubItems[1].Text);
             Click(page, "addLinkButton");
             var again = Opened<AddProtectedLinkForm>();
             Find<TextBox>(again, "newPURLTextBox").Text = "http://www.mybank.example/login/";
@@ -51,7 +53,7 @@ namespace SiteWatcher.Tests
             var stored = new LocalDB();
             stored.initializeLocalDataBase(null, false);
             Assert.True(stored.isLinkProtectedAlready("bank", "mybank.example/login"));
-            Assert.Equal(40, stored.GetDistanceFromProtectedURL("mybank.example/login"));
+            Assert.Equal(60, stored.GetDistanceFromProtectedURL("mybank.example/login"));
 
             Click(page, "editSenWordButton");
             var edit = Opened<EditSenWordForm>();

@@ -150,5 +150,18 @@ namespace SiteWatcher.Tests
             timer.Start();
             try { Click(form, button); } finally { timer.Dispose(); }
         }
+
+        /// <summary>Runs the action, answering Yes to each MessageBox that it shows.</summary>
+        public static void AnsweringYes(Action action)
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                    box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "Yes").PerformClick();
+            };
+            timer.Start();
+            try { action(); } finally { timer.Dispose(); }
+        }
     }
 }

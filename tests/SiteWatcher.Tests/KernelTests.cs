@@ -22,7 +22,8 @@ namespace SiteWatcher.Tests
             using (var copy = new TestPages())
             {
                 string login = Stripped(real.Add("login", Bank));
-                string fake = copy.Add("login", Bank);
+                // 8 of the protected page's 14 words: within the distance that a threshold of 40 allows.
+                string fake = copy.Add("login", "<p>Big Bank: enter your account number and password</p>");
                 var kernel = new Kernel();
                 var events = new KernelEvents(kernel);
                 kernel.localDB.addCustomizedProtectedLink("bank", login, 40);

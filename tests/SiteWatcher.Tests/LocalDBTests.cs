@@ -18,8 +18,13 @@ namespace SiteWatcher.Tests
         [Fact]
         public void DisabledSettingIsKeptByTheNextStart()
         {
-            new LocalDB().disableSystem();
-            Assert.False(new LocalDB().isEnabled());
+            var first = new LocalDB();
+            Assert.True(first.needCheckLatestVer());
+            first.disableSystem();
+            first.updateCheckLatestDate();
+            var next = new LocalDB();
+            Assert.False(next.isEnabled());
+            Assert.False(next.needCheckLatestVer());
         }
 
         [Fact]
@@ -43,7 +48,7 @@ namespace SiteWatcher.Tests
             Assert.Equal(new[] { "lonely", "money" }, list.Keys.Cast<string>());
             Assert.Equal(new object[] { "unassigned" }, ((ProtectedURLSet)list["lonely"]).Keys.Cast<object>());
             Assert.Equal(new[] { "money" }, again.GetSensitiveWordList().Cast<string>());
-            Assert.Equal(40, again.GetDistanceFromProtectedURL("mybank.example/login"));
+            Assert.Equal(60, again.GetDistanceFromProtectedURL("mybank.example/login"));
             Assert.True(again.isLinkProtectedAlready("money", "mybank.example/login"));
             Assert.False(again.IsInProtectedList("pay.example"));
 
@@ -75,6 +80,11 @@ namespace SiteWatcher.Tests
             db.removeSelfWhiteLink("one.example/a");
             db.removeSelfWhiteDomainName("two.example");
             Assert.Equal(new[] { "1:five.example/c:" }, rows());
+
+            db.addSelfWhiteLink("http://six.example/d");
+            db.addSelfWhiteLink("http://six.example/d");
+            Assert.Equal(2, rows().Length);
+            Assert.True(db.isInSelfDefWhiteLinkAndDomainList("six.example/d", "none.example"));
         }
 
         [Fact]
@@ -93,11 +103,11 @@ namespace SiteWatcher.Tests
             var second = Started();
             first.addCustomizedProtectedLink("bank", "bank.example", 40);
             first.addSelfWhiteLink("safe.example");
+            second.addMonUrlNumber();
 
             Assert.True(second.getLatestCustomProtectedDataBase().sen_word_url_list.Contains("bank"));
             Assert.Equal("safe.example", second.getLatestSelfWhiteListData().Tables[0].Rows[0]["selfWLink"]);
             first.addMonUrlNumber();
-            second.addMonUrlNumber();
             Assert.Equal(2, new LocalDB().urlMon);
         }
 

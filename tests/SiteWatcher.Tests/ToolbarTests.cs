@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Text;
 using System.Web;
 using System.Windows.Forms;
 using SHDocVw;
@@ -83,11 +84,24 @@ namespace SiteWatcher.Tests
         public void SearchLogsTheWordsAndNavigatesToTheSearch()
         {
             toolbar.swKernel.disableSystem(); // the search page, outside this machine, is not fetched
-            string words = "safe banking " + Guid.NewGuid().ToString("N");
+            string words = "safe banking \u65e5\u672c " + Guid.NewGuid().ToString("N");
             ((ToolStripTextBox)items["searchTextBox"]).Text = words;
             items["searchButton"].PerformClick();
             Assert.Contains(words, StandInServer.Log("searches.log"));
             Assert.StartsWith("http://www.google.com/custom?q=" + HttpUtility.UrlEncode(words) + "&", browser.LocationURL);
+            string query = browser.LocationURL.Substring(browser.LocationURL.IndexOf('?') + 1);
+            Assert.Equal(words, HttpUtility.ParseQueryString(query, Encoding.GetEncoding(HttpUtility.ParseQueryString(query)["ie"]))["q"]);
+        }
+
+        [Fact]
+        public void GetLatestVersionWithoutABrowserStillOffersTheDownload()
+        {
+            var alone = new global::SiteWatcher.SiteWatcher();
+            alone.swKernel.localDB.systemVersion = "2.0.0";
+            var menu = (ToolStripDropDownItem)Find<ToolStrip>(alone, "toolStrip1").Items["toolStripDropDownButton1"];
+            Exception error = null;
+            AnsweringYes(() => error = Record.Exception(() => menu.DropDownItems["getLastVerToolStripMenuItem"].PerformClick()));
+            Assert.IsNotType<NullReferenceException>(error);
         }
     }
 }

@@ -25,6 +25,8 @@ namespace SiteWatcher.Tests
                     "<meta http-equiv=\"Content-Type\" content=\"text/html; charset=iso-8859-1\">caf\u00e9",
                     Encoding.GetEncoding("iso-8859-1"));
                 Assert.EndsWith("caf\u00e9", WebCrawlor.GetHTMLWebpageFromURL(url, 5000, null));
+                string shortTag = pages.Add("short", "<meta charset=\"iso-8859-1\">caf\u00e9", Encoding.GetEncoding("iso-8859-1"));
+                Assert.EndsWith("caf\u00e9", WebCrawlor.GetHTMLWebpageFromURL(shortTag, 5000, null));
             }
         }
 
@@ -38,6 +40,10 @@ namespace SiteWatcher.Tests
                 Assert.Equal("arrived", WebCrawlor.GetPlainTextFromURL(start, 5000, null));
                 Assert.Equal(target, WebCrawlor.GetFinalLinkOfPageRedirection(start, 5000, null));
                 Assert.Equal(target, WebCrawlor.GetFinalLinkOfPageRedirection(target, 5000, null));
+
+                string quoted = pages.Add("quoted", "<meta http-equiv=\"refresh\" content=\"0; url=target?from=mail\">");
+                Assert.Equal("arrived", WebCrawlor.GetPlainTextFromURL(quoted, 5000, null));
+                Assert.Equal(target + "?from=mail", WebCrawlor.GetFinalLinkOfPageRedirection(quoted, 5000, null));
             }
         }
 
@@ -55,6 +61,9 @@ namespace SiteWatcher.Tests
                 WebCrawlor.GetPlainTextFromURL(pages.Root + "missing", 5000, cache, 1, null);
                 WebCrawlor.GetPlainTextFromURL(pages.Root + "missing", 5000, cache, 1, null);
                 Assert.Equal(2, pages.Hits["missing"]);
+                WebCrawlor.GetHTMLWebpageFromURL(pages.Root + "missing", 5000, cache, 1, null);
+                WebCrawlor.GetHTMLWebpageFromURL(pages.Root + "missing", 5000, cache, 1, null);
+                Assert.Equal(4, pages.Hits["missing"]);
             }
         }
     }
