@@ -139,26 +139,19 @@ namespace SiteWatcher.Tests
         }
 
         /// <summary>Clicks the button, closing each MessageBox that the click shows.</summary>
-        public static void ClickAnswering(Control form, string button)
-        {
-            var timer = new System.Windows.Forms.Timer { Interval = 200 };
-            timer.Tick += (sender, e) =>
-            {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
-                    box.Close();
-            };
-            timer.Start();
-            try { Click(form, button); } finally { timer.Dispose(); }
-        }
+        public static void ClickAnswering(Control form, string button) => Answering(() => Click(form, button), box => box.Close());
 
         /// <summary>Runs the action, answering Yes to each MessageBox that it shows.</summary>
-        public static void AnsweringYes(Action action)
+        public static void AnsweringYes(Action action) =>
+            Answering(action, box => box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "Yes").PerformClick());
+
+        private static void Answering(Action action, Action<Form> answer)
         {
             var timer = new System.Windows.Forms.Timer { Interval = 200 };
             timer.Tick += (sender, e) =>
             {
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
-                    box.Controls.OfType<Button>().Single(b => b.Text.Replace("&", "") == "Yes").PerformClick();
+                    answer(box);
             };
             timer.Start();
             try { action(); } finally { timer.Dispose(); }
